@@ -91,8 +91,12 @@ namespace Norvonor.LPEngine.Highway
             List<GameObject> instances = new List<GameObject>();
             foreach (var randomGroupItem in groupItems)
             {
-                // Passing true keeps the prefab's world placement under the temporary parent; an
-                // entry without a prefab is not filtered here, unlike the runtime spawn path.
+                // An entry without a prefab is kept out of the area, as the runtime spawn path
+                // does; passing true keeps the prefab's world placement under the temporary parent.
+                if (randomGroupItem.Item == null)
+                {
+                    continue;
+                }
                 GameObject instance = Instantiate(randomGroupItem.Item, _tempParent, true);
                 randomGroupItem.ApplyRandomScaleAndRotation(instance);
                 instances.Add(instance);
