@@ -25,46 +25,11 @@ namespace Example
     public static partial class Program
     {
         /// <summary>
-        /// Two contexts; the main one enters on start with a home view that leads to an options
-        /// view, the second context, a view loaded from a bundle and one whose bundle is missing.
+        /// Steps a frame for each input line and prints what each context shows.
         /// </summary>
         private static void Menu()
         {
-            Transform assets = Assets();
-            BasicView shopPrefab = View(assets, "ShopView", "Buy", "Sell");
-            AssetBundle.Make(Path.Combine(Application.streamingAssetsPath, "menus"), shopPrefab.gameObject);
-
-            var scene = new GameObject("Menu");
-            scene.SetActive(false);
-            GameObject secondObject = Child(scene.transform, "Second menu");
-            Transform secondRoot = Child(secondObject.transform, "Root").transform;
-            BasicView secondView = View(secondRoot, "second", "Item");
-            BaseViewContext second = Scene.Set(secondObject.AddComponent<BaseViewContext>(),
-                ("_contextRoot", secondRoot.gameObject), ("_views", new BaseView[] { secondView }), ("_startView", secondView));
-
-            GameObject mainObject = Child(scene.transform, "Main menu");
-            Transform mainRoot = Child(mainObject.transform, "Root").transform;
-            BasicView home = View(mainRoot, "home", "Options", "Second menu", "Shop", "Offline shop");
-            BaseView[] views =
-            {
-                home,
-                Back(View(mainRoot, "options", "Volume")),
-                Back(BundleView(mainRoot, "shop", "menus")),
-                Back(BundleView(mainRoot, "offline shop", "missing")),
-                Back(View(mainRoot, "offline", "Retry")),
-            };
-            Interact<OpenViewAction>(home, "Options", ("_key", "options"), ("_onViewOpened", Scene.Set(home.gameObject.AddComponent<PrintAction>(), ("_message", "Options opened"))));
-            Interact<EnterContextAction>(home, "Second menu", ("_context", second));
-            Interact<OpenViewAction>(home, "Shop", ("_key", "shop"));
-            Interact<OpenViewAction>(home, "Offline shop", ("_key", "offline shop"));
-            var sounds = Scene.Set(mainObject.AddComponent<ContextSoundPlayer>(), ("_audioSource", mainObject.AddComponent<AudioSource>()),
-                ("_clips", new[] { "move", "select", "cancel" }.Select(clip => new AudioClip { name = clip }).ToArray()));
-            BaseViewContext main = Scene.Set(mainObject.AddComponent<BaseViewContext>(), ("_contextRoot", mainRoot.gameObject),
-                ("_views", views), ("_startView", home), ("_contextSoundPlayer", sounds), ("_enterContextOnStart", true));
-            main.OnContextOpened = () => Console.WriteLine("Main menu entered");
-            main.OnContextClosed = () => Console.WriteLine("Main menu exited");
-            scene.SetActive(true);
-
+            (BaseViewContext main, BaseViewContext second) = MenuContexts();
             string line;
             for (int frame = 1; (line = Console.ReadLine()) != null; frame++)
             {
@@ -101,9 +66,52 @@ namespace Example
         }
 
         /// <summary>
+        /// Two contexts; the main one enters on start with a home view that leads to an options
+        /// view, the second context, a view loaded from a bundle and one whose bundle is missing.
+        /// </summary>
+        internal static (BaseViewContext main, BaseViewContext second) MenuContexts()
+        {
+            Transform assets = Assets();
+            BasicView shopPrefab = View(assets, "ShopView", "Buy", "Sell");
+            AssetBundle.Make(Path.Combine(Application.streamingAssetsPath, "menus"), shopPrefab.gameObject);
+
+            var scene = new GameObject("Menu");
+            scene.SetActive(false);
+            GameObject secondObject = Child(scene.transform, "Second menu");
+            Transform secondRoot = Child(secondObject.transform, "Root").transform;
+            BasicView secondView = View(secondRoot, "second", "Item");
+            BaseViewContext second = Scene.Set(secondObject.AddComponent<BaseViewContext>(),
+                ("_contextRoot", secondRoot.gameObject), ("_views", new BaseView[] { secondView }), ("_startView", secondView));
+
+            GameObject mainObject = Child(scene.transform, "Main menu");
+            Transform mainRoot = Child(mainObject.transform, "Root").transform;
+            BasicView home = View(mainRoot, "home", "Options", "Second menu", "Shop", "Offline shop");
+            BaseView[] views =
+            {
+                home,
+                Back(View(mainRoot, "options", "Volume")),
+                Back(BundleView(mainRoot, "shop", "menus")),
+                Back(BundleView(mainRoot, "offline shop", "missing")),
+                Back(View(mainRoot, "offline", "Retry")),
+            };
+            Interact<OpenViewAction>(home, "Options", ("_key", "options"), ("_onViewOpened", Scene.Set(home.gameObject.AddComponent<PrintAction>(), ("_message", "Options opened"))));
+            Interact<EnterContextAction>(home, "Second menu", ("_context", second));
+            Interact<OpenViewAction>(home, "Shop", ("_key", "shop"));
+            Interact<OpenViewAction>(home, "Offline shop", ("_key", "offline shop"));
+            var sounds = Scene.Set(mainObject.AddComponent<ContextSoundPlayer>(), ("_audioSource", mainObject.AddComponent<AudioSource>()),
+                ("_clips", new[] { "move", "select", "cancel" }.Select(clip => new AudioClip { name = clip }).ToArray()));
+            BaseViewContext main = Scene.Set(mainObject.AddComponent<BaseViewContext>(), ("_contextRoot", mainRoot.gameObject),
+                ("_views", views), ("_startView", home), ("_contextSoundPlayer", sounds), ("_enterContextOnStart", true));
+            main.OnContextOpened = () => Console.WriteLine("Main menu entered");
+            main.OnContextClosed = () => Console.WriteLine("Main menu exited");
+            scene.SetActive(true);
+            return (main, second);
+        }
+
+        /// <summary>
         /// The context's shown views with their selectables, the selected one marked with *.
         /// </summary>
-        private static string Shown(BaseViewContext context)
+        internal static string Shown(BaseViewContext context)
         {
             var shown = context.GetComponentsInChildren<BaseViewSelectable>()
                 .GroupBy(item => item.GetComponentInParent<BaseView>().gameObject.name)
@@ -115,7 +123,7 @@ namespace Example
         /// A view on a RectTransform whose selectables, each with a hidden highlight, are linked
         /// top to bottom; the first is the start selectable.
         /// </summary>
-        private static BasicView View(Transform parent, string key, params string[] labels)
+        internal static BasicView View(Transform parent, string key, params string[] labels)
         {
             var view = new GameObject(key, typeof(RectTransform));
             view.transform.SetParent(parent, false);
@@ -134,7 +142,7 @@ namespace Example
         /// <summary>
         /// A view loaded from the bundle, falling back to the "offline" view.
         /// </summary>
-        private static AssetBundleView BundleView(Transform parent, string key, string bundle)
+        internal static AssetBundleView BundleView(Transform parent, string key, string bundle)
         {
             GameObject view = Child(parent, key);
             GameObject container = Child(view.transform, "Container");

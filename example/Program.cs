@@ -42,7 +42,7 @@ namespace Example
         /// <summary>
         /// A new object under the parent, at the local position.
         /// </summary>
-        private static GameObject Child(Transform parent, string name, Vector3 localPosition = default)
+        internal static GameObject Child(Transform parent, string name, Vector3 localPosition = default)
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent, false);
@@ -53,14 +53,14 @@ namespace Example
         /// <summary>
         /// Prefabs live under an inactive holder, so they get no Awake or Update, as assets don't.
         /// </summary>
-        private static Transform Assets()
+        internal static Transform Assets()
         {
             var assets = new GameObject("Assets");
             assets.SetActive(false);
             return assets.transform;
         }
 
-        private static Transform Find(Transform parent, string name)
+        internal static Transform Find(Transform parent, string name)
         {
             foreach (Transform child in parent)
             {

@@ -98,11 +98,16 @@ namespace UnityEngine
         private Object[] _assets;
 
         /// <summary>
-        /// Stand-in only, the host's part: makes a bundle of these assets at the path.
+        /// Stand-in only, the host's part: makes a bundle of these assets at the path, or puts
+        /// them in the bundle already made there.
         /// </summary>
         public static void Make(string path, params Object[] assets)
         {
-            _made[path] = new AssetBundle { name = Path.GetFileName(path), _assets = assets };
+            if (!_made.ContainsKey(path))
+            {
+                _made.Add(path, new AssetBundle { name = Path.GetFileName(path) });
+            }
+            _made[path]._assets = assets;
         }
 
         public static AssetBundle LoadFromFile(string path)
