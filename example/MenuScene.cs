@@ -31,12 +31,12 @@ namespace Example
         {
             (BaseViewContext main, BaseViewContext second) = MenuContexts();
             string line;
-            for (int frame = 1; (line = Console.ReadLine()) != null; frame++)
+            for (int frame = 1; (line = Console.ReadLine()?.Trim()) != null; frame++)
             {
-                switch (line.Trim())
+                switch (line)
                 {
                     case "up": case "down": case "left": case "right":
-                        Input.PressButton(char.ToUpper(line.Trim()[0]) + line.Trim().Substring(1));
+                        Input.PressButton(char.ToUpper(line[0]) + line.Substring(1));
                         break;
                     case "interact":
                         Input.PressButton("Submit");
@@ -61,7 +61,7 @@ namespace Example
                         break;
                 }
                 Scene.Step(1 / 30f);
-                Console.WriteLine($"Frame {frame} ({line.Trim()}): {Shown(main)} | {Shown(second)}");
+                Console.WriteLine($"Frame {frame} ({line}): {Shown(main)} | {Shown(second)}");
             }
         }
 
