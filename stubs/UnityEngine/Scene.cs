@@ -62,12 +62,12 @@ namespace UnityEngine
         {
             foreach (var (field, value) in fields)
             {
-                Type type = target.GetType();
-                while (type.GetField(field, Members) == null)
+                FieldInfo info = null;
+                for (Type type = target.GetType(); info == null; type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field))
                 {
-                    type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
+                    info = type.GetField(field, Members);
                 }
-                type.GetField(field, Members).SetValue(target, value);
+                info.SetValue(target, value);
             }
             return target;
         }
