@@ -142,6 +142,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ViewWithoutStartProviderTakesSelectionUpdates()
+        {
+            BasicView view = Scene.Set(Program.View(new GameObject("Context").transform, "plain", "Item"), ("_startSelectableProvider", null));
+            view.UpdateSelectable(Program.Find(view.transform, "Item").GetComponent<BaseViewSelectable>());
+            Assert.Null(view.StartSelectable);
+        }
+
+        [Fact]
         public void PauseLockAndInteractionDelayHoldInputAndUnhandledBackIsSilent()
         {
             var (main, second) = Menu();

@@ -60,6 +60,11 @@ namespace Norvonor.LPEngine.Highway
         /// </summary>
         public void ClearArea()
         {
+            if (!IsSetUp())
+            {
+                Debug.LogWarning("Tester Isn't Set Up.");
+                return;
+            }
             ClearTempParent();
         }
 

@@ -105,6 +105,10 @@ namespace Norvonor.LPEngine.MVC
             {
                 assetBundleView = Instantiate(assetBundleView);
                 _loadedView = assetBundleView.GetComponent<BaseView>();
+                if (_loadedView == null)
+                {
+                    Destroy(assetBundleView);
+                }
             }
 
             // On failure the context is still told the open finished, which clears its opening
@@ -172,7 +176,7 @@ namespace Norvonor.LPEngine.MVC
                 _onBackButton.DoAction();
                 return true;
             }
-            return false;
+            return _loadedView != null && _loadedView.OnBackButton();
         }
 
         public override void ForceClosed()

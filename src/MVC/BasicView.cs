@@ -119,8 +119,10 @@ namespace Norvonor.LPEngine.MVC
 
         public override void UpdateSelectable(BaseViewSelectable newActiveSelectable)
         {
-            // Assumes a start selectable provider is assigned.
-            _startSelectableProvider.OnSelectableUpdated(newActiveSelectable);
+            if (_startSelectableProvider != null)
+            {
+                _startSelectableProvider.OnSelectableUpdated(newActiveSelectable);
+            }
         }
     }
 }
