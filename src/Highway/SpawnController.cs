@@ -68,24 +68,23 @@ namespace Norvonor.LPEngine.Highway
             _objectPool = new MultiObjectPool(_poolParent.transform);
 
             _moveDirection = (_despawnMarker.position - _spawnMarker.position);
-            float maxDistance = _moveDirection.magnitude;
             _despawnDistance = _moveDirection.magnitude;
             _moveDirection = _moveDirection.normalized;
 
             float distanceCovered = 0;
-            bool conditionalRemovalWatch = false;
+            bool hasSpawnedFirstChunk = false;
 
             // The length of the first piece is not counted, so one extra piece is always spawned
             // beyond the marker distance. For example, a 100 unit distance with 30 unit pieces
             // spawns five pieces and counts 120.
-            while (distanceCovered < maxDistance)
+            while (distanceCovered < _despawnDistance)
             {
                 DoSpawnChunk();
-                if (conditionalRemovalWatch)
+                if (hasSpawnedFirstChunk)
                 {
                     distanceCovered += _mostRecentChunk.ChunkLength;
                 }
-                conditionalRemovalWatch = true;
+                hasSpawnedFirstChunk = true;
             }
 
             // Moves the whole chain forward by the counted length, so the road already covers the
@@ -99,7 +98,7 @@ namespace Norvonor.LPEngine.Highway
         {
             if (!_isInitialzed) return;
 
-            _chunkParent.transform.position += _moveDirection * (_moveSpeed * Time.deltaTime);
+            _chunkParent.position += _moveDirection * (_moveSpeed * Time.deltaTime);
 
             // Only the oldest piece is tested, and at most one piece is recycled per frame; a very
             // high speed or a long frame can let pieces build up.
