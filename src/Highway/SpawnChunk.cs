@@ -61,12 +61,12 @@ namespace Norvonor.LPEngine.Highway
         {
             // Yaw first, measured on the flat plane, so the piece's origin-to-connection direction
             // faces the movement heading; rotating about the origin keeps the joint in place.
-            float heightAngle = Vector3.SignedAngle(
+            float yawAngle = Vector3.SignedAngle(
                 (_originPoint.position - _connectionPoint.position).XOZ(),
                 movement.XOZ(),
                 Vector3.up
                 );
-            transform.RotateAround(_originPoint.position, Vector3.up, heightAngle);
+            transform.RotateAround(_originPoint.position, Vector3.up, yawAngle);
 
             // Re-read after the yaw because the first rotation changed both points; the pitch then
             // tilts the piece around its own right axis to match any slope in the movement.

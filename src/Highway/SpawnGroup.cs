@@ -35,7 +35,7 @@ namespace Norvonor.LPEngine.Highway
                 get { return _weight; }
             }
 
-            [HeaderAttribute("Random Transforms")]
+            [Header("Random Transforms")]
             [SerializeField]
             private Vector2 _scaleRange = new Vector2(1, 1);
             [SerializeField]

@@ -211,9 +211,7 @@ namespace Norvonor.LPEngine.MVC
                 {
                     if (_activeSelection.OnInteract())
                     {
-                        var interactSound = ContextSoundPlayer.SoundKey.Select;
-
-                        PlaySound(interactSound);
+                        PlaySound(ContextSoundPlayer.SoundKey.Select);
 
                         _interactDelayTimer = 0;
                     }
